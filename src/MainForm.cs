@@ -168,8 +168,8 @@ namespace FileHashCodeCalculator {
 			this.rbSHA1.Size = new System.Drawing.Size(320, 24);
 			this.rbSHA1.TabIndex = 1;
 			this.rbSHA1.Tag = "SHA1";
-			this.rbSHA1.Text = "SHA1 (24 bytes)";
-			this.toolTip.SetToolTip(this.rbSHA1, "SHA1 hash algorithm (24 bytes code)");
+			this.rbSHA1.Text = "SHA1 (20 bytes)";
+			this.toolTip.SetToolTip(this.rbSHA1, "SHA1 hash algorithm (20 bytes code)");
 			this.rbSHA1.CheckedChanged += new System.EventHandler(this.algorithmRadioButton_CheckedChanged);
 			// 
 			// rbSHA256
