@@ -130,11 +130,10 @@ namespace FileHashCodeCalculator {
 		}
 
 		/// <summary>
-		/// Hashes the array reference, not its contents, so equal values can give different
-		/// results; on the empty state this throws.
+		/// Hashes the digest's text, so equal values give equal results, the empty state included.
 		/// </summary>
 		public override int GetHashCode() {
-			return _value.GetHashCode();
+			return ToString().GetHashCode();
 		}
 
 		#endregion

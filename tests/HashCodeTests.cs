@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using Xunit;
 
 namespace FileHashCodeCalculator.Tests {
@@ -44,5 +45,12 @@ namespace FileHashCodeCalculator.Tests {
 			Assert.False(h.Equals((object)"AB-CD"));
 		}
 
+		[Fact]
+		public void EqualValuesFindEachOtherAsKeys() {
+			Hashtable table = new Hashtable();
+			table[new HashCode((byte[])Bytes.Clone())] = "found";
+			Assert.Equal("found", table[new HashCode((byte[])Bytes.Clone())]);
+			HashCode.Empty.GetHashCode();
+		}
 	}
 }
