@@ -28,7 +28,10 @@ namespace FileHashCodeCalculator {
 			// Pairs hex digits from left to right and skips other characters, so "ab-cd" and
 			// "abcd" both give two bytes. An odd digit count leaves a one-digit last byte: "abc"
 			// gives 0xAB, 0x0C. Unlike the byte[] constructor, a string with no digits gives a
-			// zero-length array, not null.
+			// zero-length array, not null. The empty state's own text gives the empty state back.
+			if (hashCode == EmptyValueString) {
+				return;
+			}
 			Regex r = new Regex("[0-9a-f]{1,2}", RegexOptions.IgnoreCase);
 			MatchCollection mc = r.Matches(hashCode);
 			_value = new byte[mc.Count];
