@@ -387,9 +387,9 @@ namespace FileHashCodeCalculator {
 				// FileShare.None makes the open fail with an IOException while another process has
 				// the file open, which the handler below reports beside the path.
 				using (FileStream fs = new FileStream(tbxFilePath.Text, FileMode.Open, FileAccess.Read, FileShare.None)) {
-		               hashCode = (HashCode)currentHashAlgorithm.ComputeHash(fs);
-		               fs.Close();
-	          }
+					hashCode = currentHashAlgorithm.ComputeHash(fs);
+					fs.Close();
+				}
 			} catch (IOException ex) {
 				errorProvider.SetIconAlignment(tbxFilePath, ErrorIconAlignment.MiddleLeft);
 				errorProvider.SetError(tbxFilePath, ex.Message);
