@@ -168,8 +168,7 @@ namespace FileHashCodeCalculator {
 				separator = "-";
 			} else if (format == "N") {
 				separator = string.Empty;
-			} else
-				if (format == "B") {
+			} else if (format == "B") {
 				separator = "-";
 				// Doubled braces escape to literal braces in string.Format.
 				bracesFormat = "{{{0}}}";
